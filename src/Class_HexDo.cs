@@ -71,7 +71,7 @@ namespace TalleLia
 
             // Type 04 sets the upper 16 address bits and resets the low half to 0xFFFF, so the
             // following data lines find the minimum again.
-            if(cnt行的命令==0x04) {完整的起始地址 = Class_常用.得到_Uint16(Hex文件单行文本.Substring(9, 4))*65536+ (UInt16.MaxValue) ;} //遇到0x04就需设置地址高位作为起始地址
+            if(cnt行的命令==0x04) {完整的起始地址 = (uint)(Class_常用.得到_Uint16(Hex文件单行文本.Substring(9, 4))*65536+ (UInt16.MaxValue)) ;} //遇到0x04就需设置地址高位作为起始地址
             // Only data records (type 00) are stored. All other record types make this return
             // false.
             if (cnt行的命令 != 0x00) return false;

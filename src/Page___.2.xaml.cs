@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using HidApi;
-using System.Net.Json;
 namespace TalleLia
 {
     /// <summary>

@@ -12,7 +12,6 @@ using GlobalDebug;
 using TalleLia.EditableTextBlock;
 using Microsoft.Win32;
 using System.Windows.Threading;
-using TalleLia.PageManager;
 
 namespace TalleLia
 {
@@ -75,7 +74,7 @@ namespace TalleLia
                 x1.AppendChild(uieve);
                 x1.Attributes.GetNamedItem("IsExpanded").Value = "True";
                 Global.mClass_设备树.更新设备数(x1);
-                Global.mClass_当前设备 = GlobalDebug.Class_设备节点.得到设备(uieve);
+                Global.mClass_当前设备 = Class_设备节点.得到设备(uieve);
             }
             else if (x1.Attributes.GetNamedItem("Type").Value.Equals("Module"))//设备拖动到子节点
             {
@@ -90,7 +89,7 @@ namespace TalleLia
                     x1.ParentNode.InsertAfter(uieve, x1);
                     x1.ParentNode.Attributes.GetNamedItem("IsExpanded").Value = "True";
                     Global.mClass_设备树.更新设备数(x1.ParentNode);
-                    Global.mClass_当前设备 = GlobalDebug.Class_设备节点.得到设备(uieve);
+                    Global.mClass_当前设备 = Class_设备节点.得到设备(uieve);
                 }
 
             }
@@ -529,7 +528,7 @@ namespace TalleLia
             {
                 if (当前TreeViewItem != null)
                 {
-                    EditableTextBlock.EditableTextBlock ucrlText = Class_常用.FindVisualChild<EditableTextBlock.EditableTextBlock>(当前TreeViewItem);
+                    EditableTextBlock.EditableTextBlock ucrlText = DragDropExtension.GetFirstVisualChild<EditableTextBlock.EditableTextBlock>(当前TreeViewItem);
                     if (ucrlText != null)
                     {
                         if (ucrlText.IsEditable)
@@ -641,7 +640,7 @@ namespace TalleLia
                 uieve = (XmlElement)e.Data.GetData("XmlNode");
                 Point p = e.GetPosition(TreeView_模块树);
                 var r = VisualTreeHelper.HitTest(TreeView_模块树, p);
-                var item = GlobalDebug.Class_常用.FindVisualParent<TreeViewItem>(r.VisualHit);
+                var item = Class_常用.FindVisualParent<TreeViewItem>(r.VisualHit);
                 x1 = (XmlNode)item.Header;
                 // Only device nodes can be dragged. Dropping a group shows an error.
                 if (uieve.Attributes.GetNamedItem("Type").Value.Equals("Group"))
@@ -707,7 +706,7 @@ namespace TalleLia
             {
                 Point position = e.GetPosition(TreeView_模块树);
                 HitTestResult _r = VisualTreeHelper.HitTest(TreeView_模块树, position);
-                TreeViewItem item = GlobalDebug.Class_常用.FindVisualParent<TreeViewItem>(_r.VisualHit);
+                TreeViewItem item = Class_常用.FindVisualParent<TreeViewItem>(_r.VisualHit);
                 if (item != null)
                 {
                     XmlElement mXmlElement = (XmlElement)item.Header;
@@ -749,7 +748,7 @@ namespace TalleLia
             {
                 Point position = e.GetPosition(TreeView_模块树);
                 HitTestResult _r = VisualTreeHelper.HitTest(TreeView_模块树, position);
-                TreeViewItem item = GlobalDebug.Class_常用.FindVisualParent<TreeViewItem>(_r.VisualHit);
+                TreeViewItem item = Class_常用.FindVisualParent<TreeViewItem>(_r.VisualHit);
                 if (item != null)
                 {
                     当前TreeViewItem = item;
