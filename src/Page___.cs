@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -21,6 +22,10 @@ namespace TalleLia
         public Page_属性()
         {
             InitializeComponent();
+
+            System.Xml.XmlDocument mXmlDocument = new System.Xml.XmlDocument();
+            mXmlDocument.Load(Application.GetResourceStream(new Uri(Global.Path_属性模板, UriKind.Relative)).Stream);
+            dataGrid_通用属性.ItemsSource = mXmlDocument.DocumentElement.ChildNodes.OfType<System.Xml.XmlElement>().ToList();
 
             ////添加定时刷新
             timer.Tick += timer_Tick;
