@@ -36,6 +36,8 @@ namespace TalleLia
         /// </summary>
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
+
             //收集全部资源字典【窗口产生前运行】
             Global.dictionaryList = new List<ResourceDictionary>();
             foreach (ResourceDictionary dictionary in Application.Current.Resources.MergedDictionaries)

@@ -41,6 +41,7 @@ namespace TalleLia
             dataGrid_报文监视.ItemsSource = List_报文;
             this.Frame_公用.Content = Global.mPage_电机;
             this.Frame_属性.Content = Global.mPage_属性;
+            this.Frame_工程.Content = Global.mPage_工程;
 
             Global.mClass_设备树 = new Class_设备树();
             // The tree binds to the XML provider through an empty Binding, which takes the
@@ -368,7 +369,12 @@ namespace TalleLia
         }
         private void MenuItem_Copy_Click(object sender, RoutedEventArgs e)
         {
-
+            System.Text.StringBuilder mStringBuilder = new System.Text.StringBuilder();
+            foreach (Class_IX报文 mClass_IX报文 in dataGrid_报文监视.SelectedItems)
+            {
+                mStringBuilder.AppendLine(mClass_IX报文.To_String());
+            }
+            Clipboard.SetText(mStringBuilder.ToString());
         }
         /// <summary>
         /// Adds the frame to the monitor list and scrolls to the newest row.
@@ -661,6 +667,7 @@ namespace TalleLia
                             Class_IX报文 mClass_IX报文 = Class_IX485协议.写地址(Global.mClass_当前设备, Class_常用.得到_Byte(strID), Global.mClass_当前设备.地址L);
                             this.发送报文到串口(mClass_IX报文);
                             e1 = e;
+                            timer.Start();
                         }
                         else
                         {
@@ -682,6 +689,7 @@ namespace TalleLia
                             Class_IX报文 mClass_IX报文 = Class_IX485协议.写地址(Global.mClass_当前设备, Class_常用.得到_Byte(strID), Global.mClass_当前设备.地址L);
                             this.发送报文到串口(mClass_IX报文);
                             e1 = e;
+                            timer.Start();
                         }
                         else
                         {
