@@ -362,7 +362,7 @@ namespace TalleLia
                         {
                             // A low byte of 00 or FF is replaced by 0xFE in the same group: 0x0300
                             // becomes 0x03FE.
-                            _int地址 = (ushort)(0x1fe + (_int地址 & 0xff00));
+                            _int地址 = (ushort)(0xfe + (_int地址 & 0xff00));
                         }
                         _XmlNode_old = 搜索设备(_int地址);
                         if (_XmlNode_old == null)

@@ -73,6 +73,15 @@ namespace TalleLia.Tests
         }
 
         [Fact]
+        public void 监视描述按命令取名()
+        {
+            byte[] 读 = new Class_IX报文(0x05, 0x03, 0, 0x07, new byte[] { 0x00, 0x01 }).得到_报文();
+            Assert.Equal("读", new Class_IX报文(读).str描述);
+            byte[] 未知 = new Class_IX报文(0x05, 0x03, 0, 0x0D, new byte[] { 0x00, 0x01 }).得到_报文();
+            Assert.Null(new Class_IX报文(未知).str描述);
+        }
+
+        [Fact]
         public void 写地址带硬件ID与新地址低字节在前()
         {
             Class_设备 设备 = new Class_设备(0x03, 0x05);

@@ -403,7 +403,7 @@ namespace GlobalDebug
         /// A command above 15 would not fit the 4-bit command field, so a parsed frame can never
         /// carry 命令_x写.
         /// </summary>
-        public const byte 命令_x写 = 13;
+        public const byte 命令_x写 = 0x13;
         public const byte 命令_读模板 = 0X0a;
         public const byte 命令_升级 = 0X0b;
 
