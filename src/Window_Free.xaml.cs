@@ -396,7 +396,7 @@ namespace TalleLia
             if (Global.mClass_串口.is打开)
             {
                 监视报文(mClass_报文);
-                Global.mClass_串口.发送数据至串口(mClass_报文.得到_报文());
+                Global.mClass_串口.发送数据至串口(mClass_报文.报文数据);
             }
             else
             {
