@@ -70,6 +70,10 @@ namespace TalleLia.Tests
             ushort crc = Class_常用.得到_Crc16(bs);
             byte[] 报文 = { 0x55, 0x00, 0x00, (byte)crc, (byte)(crc >> 8) };
             Assert.False(new Class_IX报文(报文).is解析成功);
+
+            byte[] 短应答 = new Class_IX报文(0x05, 0x03, 0, 0x07, new byte[] { 0xF0, 0x08, 0x00, 0x11, 1, 2, 3, 4 }).得到_报文();
+            Assert.Equal(14, 短应答.Length);
+            Assert.Equal("FF FF FF FF FF FF FF FF", new Class_设备(短应答).strMac);
         }
 
         [Fact]
@@ -84,7 +88,10 @@ namespace TalleLia.Tests
         [Fact]
         public void 写地址带硬件ID与新地址低字节在前()
         {
-            Class_设备 设备 = new Class_设备(0x03, 0x05);
+            Class_设备 设备 = new Class_设备(0x03, 0x0A);
+            设备.str地址 = 设备.str地址;
+            Assert.Equal(0x0A, 设备.地址L);
+            Assert.Equal(0x03, 设备.地址H);
             设备.MacDatas = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 };
             Class_IX报文 报文 = Class_IX485协议.写地址(设备, 0x07, 0x09);
             Assert.Equal(Class_IX485协议.命令_写, 报文.命令);

@@ -229,13 +229,13 @@ namespace GlobalDebug
             修改行程完成 = false;
         }
         /// <summary>
-        /// Parses a reply frame: needs at least 14 bytes and a CRC that checks to zero over the
+        /// Parses a reply frame: needs at least 16 bytes and a CRC that checks to zero over the
         /// whole frame, otherwise the object keeps its defaults (address 0/0, hardware ID all
         /// 0xFF).
         /// </summary>
         public Class_设备(byte[] bs)
         {
-            if (bs == null || bs.Length < 14) return;
+            if (bs == null || bs.Length < 16) return;
             if (Class_常用.得到_Crc16(bs) != 0) return;
             {
                 this.地址L = bs[1];
@@ -248,8 +248,6 @@ namespace GlobalDebug
                 MacDatas = new byte[8];
                 for (int i = 0; i < MacDatas.Length; i++)
                 {
-                    // Bytes 8 to 15 are copied, so a 14- or 15-byte frame that passes the CRC
-                    // throws here.
                     MacDatas[i] = bs[i + 8];
                 }
             }
@@ -282,8 +280,8 @@ namespace GlobalDebug
             }
             set
             {
-                // Parsed as decimal although the getter shows hex; an empty string gives 0.
-                地址 = (value.Equals("")) ? (ushort)0 : ushort.Parse(value);
+                // Parsed as hex, as the getter shows it; an empty string gives 0.
+                地址 = (value.Equals("")) ? (ushort)0 : Class_常用.得到_Uint16(value.Replace(" ", ""));
             }
         }
         public string str地址L
@@ -294,7 +292,7 @@ namespace GlobalDebug
             }
             set
             {
-                地址L = (value.Equals("")) ? (byte)0 : byte.Parse(value);
+                地址L = Class_常用.得到_Byte(value);
             }
         }
         public string str地址H
@@ -305,7 +303,7 @@ namespace GlobalDebug
             }
             set
             {
-                地址H = (value.Equals("")) ? (byte)0 : byte.Parse(value);
+                地址H = Class_常用.得到_Byte(value);
             }
         }
         public string str通道
@@ -316,7 +314,7 @@ namespace GlobalDebug
             }
             set
             {
-                通道 = (value.Equals("")) ? (byte)0 : byte.Parse(value);
+                通道 = Class_常用.得到_Byte(value);
             }
         }
         public string strK
