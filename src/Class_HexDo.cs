@@ -7,7 +7,7 @@ namespace TalleLia
     class Class_HexDo
     {
         
-        ushort 缓存_结束地址 = 0x00;
+        uint 缓存_结束地址 = 0x00;
         /// <summary>
         /// The setter replaces only the low 16 bits and keeps the high half set by an
         /// extended-address record.
@@ -81,7 +81,7 @@ namespace TalleLia
                 int 偶地址 = 行的起始地址+i;
                 缓存[偶地址] = Class_常用.得到_Byte(Hex文件单行文本.Substring(9 + 2 * i, 2));
                 if (偶地址 < 缓存_起始地址) 缓存_起始地址 = (ushort)偶地址;
-                if (偶地址 > 缓存_结束地址) 缓存_结束地址 = (ushort)偶地址;
+                if (偶地址 >= 缓存_结束地址) 缓存_结束地址 = (uint)偶地址 + 1;
             }
 
             return true;
@@ -93,13 +93,15 @@ namespace TalleLia
             缓存_结束地址 = 0x00;
             try
             {
-                StreamReader streamReader = new StreamReader(FileName);
-                if (streamReader != null)
+                using (StreamReader streamReader = new StreamReader(FileName))
                 {
-                    string str = null;
-                    while ((str = streamReader.ReadLine()) != null) this.解析HEX文件单行文本(str);
-                    streamReader.Close();
-                    return true;
+                    if (streamReader != null)
+                    {
+                        string str = null;
+                        while ((str = streamReader.ReadLine()) != null) this.解析HEX文件单行文本(str);
+                        streamReader.Close();
+                        return true;
+                    }
                 }
                 return false;
             }
@@ -119,20 +121,22 @@ namespace TalleLia
         {
             try
             {
-                FileStream fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read);
-                BinaryReader binaryReader = new BinaryReader(fileStream);
-                if (binaryReader != null)
+                using (FileStream fileStream = new FileStream(FileName, FileMode.Open, FileAccess.Read))
                 {
-                    完整的起始地址 =装载地址;
-                    // The file is placed at the low 16 bits of the load address. The default
-                    // 0x08001800 puts it at buffer offset 0x1800.
-                    int cnt = binaryReader.Read(缓存, 缓存_起始地址, (int)fileStream.Length);
+                    BinaryReader binaryReader = new BinaryReader(fileStream);
+                    if (binaryReader != null)
+                    {
+                        完整的起始地址 =装载地址;
+                        // The file is placed at the low 16 bits of the load address. The default
+                        // 0x08001800 puts it at buffer offset 0x1800.
+                        int cnt = binaryReader.Read(缓存, 缓存_起始地址, (int)fileStream.Length);
 
-                    // The end address is the start plus the number of bytes actually read.
-                    缓存_结束地址 = (ushort)(缓存_起始地址 + cnt);
+                        // The end address is the start plus the number of bytes actually read.
+                        缓存_结束地址 = (ushort)(缓存_起始地址 + cnt);
 
-                    binaryReader.Close();
-                    return true;
+                        binaryReader.Close();
+                        return true;
+                    }
                 }
                 return false;
             }

@@ -266,6 +266,7 @@ namespace TalleLia
                     break;
 
                 case STATE_开始升级:            //过程
+                    Global.mClass_串口.事件_串口数据接收 -= 串口_数据接收处理_新;
                     Global.mClass_串口.事件_串口数据接收 += new Class_串口.委托_串口数据接收(串口_数据接收处理_新);
                     Global.mClass_串口.打开串口(Global.mWindow_Main.comboBox_串口列表.Text, 19200);
 
@@ -338,7 +339,7 @@ namespace TalleLia
                     bs2[0] = 0x00;
                     bs2[1] = 0x02;           //常规无线数据
                     bs2[2] = (byte)(包尺寸); //总包长
-                    bs2[3] = (byte)(bs.Length / 包尺寸); //总包数
+                    bs2[3] = (byte)((bs.Length + 包尺寸 - 1) / 包尺寸); //总包数
                     bs2[4] = (byte)(索引 / 包尺寸);    //当前包序
                     bs2[5] = (byte)(剩余);         //当前数据长
 
@@ -428,7 +429,7 @@ namespace TalleLia
                               && bs[4 + offset] == ((包索引ip / 0x1) & 0xff)))
                             {
                                 包索引++;
-                                if (包索引 > mClass_Hex.包个数)
+                                if (包索引 >= mClass_Hex.包个数)
                                 {
                                     升级状态 = STATE_发送完成;
                                     更新_UI信息(STATE_发送完成);
