@@ -108,8 +108,7 @@ namespace TalleLia
             try
             {
                 int baudRate = int.Parse(波特率);
-                打开串口(串口名称, baudRate);
-                return true;
+                return 打开串口(串口名称, baudRate);
             }
             catch (Exception ex)
             {
