@@ -44,6 +44,7 @@ namespace TalleLia
         /// </summary>
         private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
         {
+            if (!PasswordBox_工程密码.Password.Equals("q2w3e4")) return;
             Global.mWindow_Main.dataGrid_报文监视.Columns[5].Visibility = Visibility.Visible;
             发送自定义数据.IsEnabled = true;
 

@@ -80,6 +80,7 @@ namespace TalleLia
             dataGrid_通用属性.CommitEdit(); //在表格编辑评论前确保先提交
             dataGrid_通用属性.CommitEdit();
 
+            if (dataGrid_通用属性.SelectedCells.Count == 0) return;
             System.Xml.XmlElement mXmlElement = (System.Xml.XmlElement)(dataGrid_通用属性.SelectedCells[0].Item);
 
             mClass_属性 = new Class_属性(mXmlElement);

@@ -882,8 +882,7 @@ namespace TalleLia
 
         /// <summary>
         /// The done flags and send counters are reset before the text is parsed. If the number
-        /// cannot be parsed, the exception is swallowed, nothing is queued and the timer state is
-        /// left as it was.
+        /// cannot be parsed, nothing is queued, the timer is stopped and the error is shown.
         /// </summary>
         private void Button_修正行程上_Click(object sender, RoutedEventArgs e)
         {
@@ -912,7 +911,9 @@ namespace TalleLia
             }
             catch (Exception ex)
             {
-
+                // The queue is already cleared, so the timer must not go on sending from it.
+                timer_报文.IsEnabled = false;
+                MessageBox.Show(ex.Message, Application.Current.FindResource("错误").ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -943,7 +944,8 @@ namespace TalleLia
             }
             catch(Exception ex)
             {
-                
+                timer_报文.IsEnabled = false;
+                MessageBox.Show(ex.Message, Application.Current.FindResource("错误").ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -974,7 +976,8 @@ namespace TalleLia
             }
             catch (Exception ex)
             {
-
+                timer_报文.IsEnabled = false;
+                MessageBox.Show(ex.Message, Application.Current.FindResource("错误").ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
         //遥控添删码
