@@ -73,7 +73,10 @@ namespace TalleLia
             // the first tree is built.
             Uri uri = new Uri(Global.Path_工程模板, UriKind.Relative);
             StreamResourceInfo Resources = Application.GetResourceStream(uri);
-            加载XML(Resources.Stream);
+            using (Stream mStream = Resources.Stream)
+            {
+                加载XML(mStream);
+            }
             return true;
         }
 
@@ -413,7 +416,9 @@ namespace TalleLia
             if (_XmlNode != null)
             {
 
-                _XmlNode.ParentNode.RemoveChild(_XmlNode);
+                XmlNode _XmlNode_组 = _XmlNode.ParentNode;
+                _XmlNode_组.RemoveChild(_XmlNode);
+                更新设备数(_XmlNode_组);
                 return true;
             }
             else return false;
