@@ -24,7 +24,10 @@ namespace TalleLia
             InitializeComponent();
 
             System.Xml.XmlDocument mXmlDocument = new System.Xml.XmlDocument();
-            mXmlDocument.Load(Application.GetResourceStream(new Uri(Global.Path_属性模板, UriKind.Relative)).Stream);
+            using (System.IO.Stream mStream = Application.GetResourceStream(new Uri(Global.Path_属性模板, UriKind.Relative)).Stream)
+            {
+                mXmlDocument.Load(mStream);
+            }
             dataGrid_通用属性.ItemsSource = mXmlDocument.DocumentElement.ChildNodes.OfType<System.Xml.XmlElement>().ToList();
 
             ////添加定时刷新
