@@ -59,7 +59,7 @@ namespace TalleLia
 
         public void 报文处理(Class_IX报文 mClass_IX报文)
         {
-            if (mClass_IX报文.命令 == 0x07)
+            if (mClass_IX报文.命令 == Class_IX报文.命令_读)
                 if (mClass_IX报文.器件地址 == Global.mClass_当前设备.地址)
                 {
                     if (mClass_属性 != null)

@@ -456,7 +456,7 @@ namespace TalleLia
             {
                 if (mClass_报文.器件地址 == mClass_基准设备.地址)
                 {
-                    if (mClass_报文.命令 == 0x07)
+                    if (mClass_报文.命令 == Class_IX报文.命令_读)
                     {
                         if (!读数据在范围内(mClass_报文)) return;
                         // A read reply can arrive whole, starting at 读_起始地址, or as a later piece
@@ -640,7 +640,7 @@ namespace TalleLia
                             }
                         }
                     }
-                    if (mClass_报文.命令 == 0x02)
+                    if (mClass_报文.命令 == Class_IX报文.命令_写)
                     {
                         // The first data byte of a write reply gives the register that was
                         // written. 0x60 is the top correction, 0x68 the middle and 0x64 the
@@ -667,7 +667,7 @@ namespace TalleLia
                     // travel-correction writes count.
                     if (设备 != null && 设备.同步完成 == false)
                     {
-                        if (mClass_报文.命令 == 0x07)
+                        if (mClass_报文.命令 == Class_IX报文.命令_读)
                         {
                             if (!读数据在范围内(mClass_报文)) return;
                             byte i地址 = mClass_报文.数据[0];
@@ -725,8 +725,8 @@ namespace TalleLia
                                     }
                                 }
                             }
-                        }//if (mClass_报文.命令 == 0x07)
-                        if (mClass_报文.命令 == 0x02)
+                        }//if (mClass_报文.命令 == Class_IX报文.命令_读)
+                        if (mClass_报文.命令 == Class_IX报文.命令_写)
                         {
                             if (Class_IX485协议.写_起始地址 == 0x30)
                             {
@@ -742,18 +742,18 @@ namespace TalleLia
                                 }
                             }// if (Class_IX485协议.写_起始地址 == 0x30)
                              
-                        }//if (mClass_报文.命令 == 0x02)
-                        if (mClass_报文.命令 == 0x03)
+                        }//if (mClass_报文.命令 == Class_IX报文.命令_写)
+                        if (mClass_报文.命令 == Class_IX报文.命令_控制)
                         {
                             if (mClass_报文.数据[0] == 0x07)//删除行程
                             {
                                 设备.删除行程完成 = true;
                             }
-                        }//if (mClass_报文.命令 == 0x03)
+                        }//if (mClass_报文.命令 == Class_IX报文.命令_控制)
                     }//if (设备 != null && 设备.同步完成 == false)
                     else if (设备 != null && 设备.同步完成 == true)
                     {
-                        if (mClass_报文.命令 == 0x02)
+                        if (mClass_报文.命令 == Class_IX报文.命令_写)
                         {
                             if(Class_IX485协议.写_起始地址 == 0x60)
                             {

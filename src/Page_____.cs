@@ -83,7 +83,7 @@ namespace TalleLia
             if (mClass_报文 != null)
                 if (mClass_报文.器件地址 == Global.mClass_当前设备.地址)
                 {
-                    if (mClass_报文.命令 == 0x07)
+                    if (mClass_报文.命令 == Class_IX报文.命令_读)
                     {
                         if (mClass_报文.数据[0] == 0xD0)
                         {
@@ -98,7 +98,7 @@ namespace TalleLia
                         }
                     }
 
-                    if (mClass_报文.命令 == 0x0a)
+                    if (mClass_报文.命令 == Class_IX报文.命令_读模板)
                     {
                         if (mClass_报文.数据[0] == 0xD0)
                         {
@@ -252,9 +252,9 @@ namespace TalleLia
                         Class_IX报文 mClass_报文;
 
                         if (Is升级底板) // 升级底板时
-                            mClass_报文 = new Class_IX报文(Global.mClass_当前设备, 0x0B, Global.mClass_当前设备.MacDatas);
+                            mClass_报文 = new Class_IX报文(Global.mClass_当前设备, Class_IX报文.命令_升级, Global.mClass_当前设备.MacDatas);
                         else // 升级模块时
-                            mClass_报文 = new Class_IX报文(Global.mClass_当前设备, 0x0B, Global.mClass_当前设备.MacDatas);
+                            mClass_报文 = new Class_IX报文(Global.mClass_当前设备, Class_IX报文.命令_升级, Global.mClass_当前设备.MacDatas);
 
                         mClass_报文.str描述 = "进入升级模式";
                         Global.mWindow_Main.发送报文到串口(mClass_报文);
@@ -273,7 +273,7 @@ namespace TalleLia
                     if (Is无线升级)
                     {
                         byte[] bs = new byte[] {  //发送由上位机激活升级命令，底板才进入升级的阻塞状态
-								    0xf9,
+								    FCODE_ENTER,
 								    0x00,0x00,0x00,0x00,
 								    0xff,0xff,0xff,0xff,0xff,0xff,0xff,0xff,
 								    0xaa
@@ -412,7 +412,7 @@ namespace TalleLia
                 switch (this.升级状态)    // 按升级的流程解析本模块的返回值
                 {
                     case STATE_尝试连接:           //过程
-                        if (bs[0 + offset] == 0xFC)   //FCODE_OK
+                        if (bs[0 + offset] == FCODE_OK)
                         {
                             升级状态 = STATE_升级进度;
                             包索引 = 0;
@@ -421,7 +421,7 @@ namespace TalleLia
                         break;
 
                     case STATE_升级进度:           //过程
-                        if (bs[0 + offset] == 0xFC)   //FCODE_OK
+                        if (bs[0 + offset] == FCODE_OK)
                         {
                             //FCODE_OK+ 包起始地址 + 下一个包
                             uint 包索引ip = mClass_Hex.得到_包地址(已发包索引);
@@ -442,13 +442,11 @@ namespace TalleLia
 
 
                     case STATE_发送完成:           //过程  //瑕疵，最后一个条没有响应
-                        //FCODE_OK
-                        if (bs[0 + offset] == 0xFC)
+                        if (bs[0 + offset] == FCODE_OK)
                         {
                             升级状态 = STATE_升级成功;
                         }
-                        //FCODE_OVER
-                        else if (bs[0 + offset] == 0xFE)
+                        else if (bs[0 + offset] == FCODE_OVER)
                         {
                             升级状态 = STATE_升级成功;
                         }
@@ -670,14 +668,14 @@ namespace TalleLia
 
         private void 模块版本号_Click(object sender, RoutedEventArgs e)
         {
-            Class_IX报文 mClass_报文 = new Class_IX报文(Global.mClass_当前设备, 0x0A,  new byte[] { 0xd0, 0x0F });
+            Class_IX报文 mClass_报文 = new Class_IX报文(Global.mClass_当前设备, Class_IX报文.命令_读模板, new byte[] { 0xd0, 0x0F });
             mClass_报文.str描述 = "读模板版本号";
             Global.mWindow_Main.发送报文到串口(mClass_报文);
         }
 
         private void 底板版本号_Click(object sender, RoutedEventArgs e)
         {
-            Class_IX报文 mClass_报文 = new Class_IX报文(Global.mClass_当前设备, 0x07,    new byte[] { 0xd0, 0x0F });
+            Class_IX报文 mClass_报文 = new Class_IX报文(Global.mClass_当前设备, Class_IX报文.命令_读, new byte[] { 0xd0, 0x0F });
             mClass_报文.str描述 = "读底板版本号";
             Global.mWindow_Main.发送报文到串口(mClass_报文);
         }

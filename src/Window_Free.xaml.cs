@@ -122,7 +122,7 @@ namespace TalleLia
                 {
                     Global.mPage_固件升级.报文处理(mClass_IX报文);
                 }
-                if (mClass_IX报文.命令 == 0x07)
+                if (mClass_IX报文.命令 == Class_IX报文.命令_读)
                 {
                     // A command 0x07 reply with 240 in its first data byte and at least 8 in the
                     // second is treated as a device found by the bus scan. 刷新设备_Click reads
@@ -138,7 +138,7 @@ namespace TalleLia
                     }
 
                 }
-                if (mClass_IX报文.命令 == 0x04)//写可访问区域
+                if (mClass_IX报文.命令 == Class_IX报文.命令_请求)//写可访问区域
                 {
                     // Every command 0x04 frame is answered with a broadcast address write built
                     // from the two address boxes as they stand now.
@@ -146,7 +146,7 @@ namespace TalleLia
                     this.发送报文到串口(mClass_IX报文2);
                 }
 
-                if (mClass_IX报文.命令 == 0x02)//读请求应答
+                if (mClass_IX报文.命令 == Class_IX报文.命令_写)//读请求应答
                 {
                     // Read replies with exactly two data bytes where the first is 0x09 are not
                     // passed on here. The unconditional hand-off below still passes them to the
@@ -175,13 +175,13 @@ namespace TalleLia
             int li = 0;
             for (int i = 0; i < bs.Length; i++)
             {
-                if (bs[i] == 0x55)
+                if (bs[i] == Class_IX报文.引导码)
                 {
                     // Searches for the first later 0x55 that closes a valid frame. A 0x55 whose
                     // span fails the CRC can be a data byte, so the search goes on past it.
                     for (int j = i + 1; j < bs.Length; j++)
                     {
-                        if (bs[j] == 0x55)
+                        if (bs[j] == Class_IX报文.引导码)
                         {
                             if (Class_常用.得到_Crc16(bs, i, j - i) == 0)
                             {
