@@ -20,7 +20,7 @@ namespace TalleLia
         public uint 起始包_地址
         {
             // Rounds down to a packet boundary. 0x08001834 with 256-byte packets gives 0x08001800.
-            get { return ((uint)(完整的起始地址 / 包尺寸 * 包尺寸)); }
+            get { return 完整的起始地址 / 包尺寸 * 包尺寸; }
         }
 
         public ushort 包个数
@@ -29,10 +29,7 @@ namespace TalleLia
             {
                 // This is a ceiling division over the offset inside the 64 KB buffer. End 0x1A00
                 // with packet start 0x1800 gives (0x200 + 255) / 256 = 2 packets.
-                ushort cnt包个数 = (ushort)(((uint)(缓存_结束地址 - (起始包_地址 & 0xFFFF)) + (包尺寸 - 1)) / 包尺寸);//Hex文件里每行是连续地址，而WriteAdrPage参数是按256字节对齐
-
-
-                return (cnt包个数);
+                return (ushort)((缓存_结束地址 - (起始包_地址 & 0xFFFF) + (包尺寸 - 1)) / 包尺寸);//Hex文件里每行是连续地址，而WriteAdrPage参数是按256字节对齐
             }
         }
 

@@ -30,8 +30,7 @@ namespace TalleLia
                 }
                 if (值类型.Equals("STR")) 
                 {
-                    string s = Encoding.Default.GetString(值内容);
-                    return s;
+                    return Encoding.Default.GetString(值内容);
                 }
                 if (值类型.Equals("D8"))
                 {

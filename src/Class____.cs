@@ -329,7 +329,6 @@ namespace TalleLia
         /// <returns></returns>
         public bool 添加设备(GlobalDebug.Class_设备 mClass_设备,bool 允许应答)
         {
-            bool ADD应答=true;
             try
             {
                 GlobalDebug.Class_设备 _设备;
@@ -395,7 +394,7 @@ namespace TalleLia
                     更新设备数(_XmlNode_新的组);
                 }
                
-                return ADD应答;
+                return true;
                     
 
             }

@@ -22,9 +22,9 @@ namespace TalleLia
                 case "Project":
                     // The project node maps to address 00 00 and a group to its own ID with a zero
                     // second byte.
-                    return new GlobalDebug.Class_设备((byte)0x00,(byte)0x00);
+                    return new GlobalDebug.Class_设备(0x00, 0x00);
                 case "Group":
-                    return new GlobalDebug.Class_设备(二级地址h,(byte)0x00);
+                    return new GlobalDebug.Class_设备(二级地址h, 0x00);
                 case "Module":
                     String 一级地址 = mXmlElement.ParentNode.Attributes.GetNamedItem("ID").Value;
                     byte 一级地址h = Class_常用.得到_Byte(一级地址);
@@ -42,7 +42,7 @@ namespace TalleLia
 
                 default:
                     // Any other node type maps to the 0x7e, 0x7e address.
-                    return new GlobalDebug.Class_设备((byte)0x7e, (byte)0x7e, mXmlElement);
+                    return new GlobalDebug.Class_设备(0x7e, 0x7e, mXmlElement);
                     
             }
 

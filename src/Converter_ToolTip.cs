@@ -20,25 +20,21 @@ namespace TalleLia
                 }
                 if (xml_Value.StartsWith("S"))
                 {
-                    string strTemp = xml_Value.Replace("S", global::System.Windows.Application.Current.FindResource("字符串").ToString());
-                    return strTemp;
+                    return xml_Value.Replace("S", global::System.Windows.Application.Current.FindResource("字符串").ToString());
                 }
                 if (xml_Value.StartsWith("D"))
                 {
-                    string strTemp = xml_Value.Replace("D", global::System.Windows.Application.Current.FindResource("十进制数").ToString());
-                    return strTemp;
+                    return xml_Value.Replace("D", global::System.Windows.Application.Current.FindResource("十进制数").ToString());
                 }
                 if (xml_Value.StartsWith("H"))
                 {
-                    string strTemp = xml_Value.Replace("H", global::System.Windows.Application.Current.FindResource("十六进制数").ToString());
-                    return strTemp;
+                    return xml_Value.Replace("H", global::System.Windows.Application.Current.FindResource("十六进制数").ToString());
                 }
                 if (xml_Value.StartsWith("F"))
                 {
                     // Only the literal text "F[0-255]" is replaced; other F values come back
                     // unchanged.
-                    string strTemp = xml_Value.Replace("F[0-255]", global::System.Windows.Application.Current.FindResource("是否确认修改").ToString());
-                    return strTemp;
+                    return xml_Value.Replace("F[0-255]", global::System.Windows.Application.Current.FindResource("是否确认修改").ToString());
                 }
             }
             // Non-XmlNode values, and node values with no known prefix, pass through as given.

@@ -848,8 +848,8 @@ namespace TalleLia
             if (o != null && mClass_基准设备 != null)
             {
                 byte k = Class_常用.得到_Byte((string)o);
-                读霍尔_序号 =(int) k;
-                读实际_序号 = (int)k;
+                读霍尔_序号 = k;
+                读实际_序号 = k;
                 if (k != 4)
                 {
 

@@ -93,8 +93,7 @@ namespace TalleLia
                                 str[i - 2] = mClass_报文.数据[i];
                             }
 
-                            string s = Encoding.ASCII.GetString(str);
-                            Label_底板版本号.Content = s;
+                            Label_底板版本号.Content = Encoding.ASCII.GetString(str);
                         }
                     }
 
@@ -108,8 +107,7 @@ namespace TalleLia
                                 str[i - 2] = mClass_报文.数据[i];
                             }
 
-                            string s = Encoding.ASCII.GetString(str);
-                            Label_模块版本号.Content =  s;
+                            Label_模块版本号.Content = Encoding.ASCII.GetString(str);
                         }
                     }
                 }
@@ -286,11 +284,11 @@ namespace TalleLia
                 case STATE_尝试连接:          //过程
                     if (Is无线升级)
                     {
-                        发送连接包(mClass_Hex.起始包_地址, new byte[] { 0x82, 0x57, 0x2D, 0x98, 0x09, 0xF6, 0x00, 0x00 }, (ushort)包尺寸, mClass_Hex.包个数);
+                        发送连接包(mClass_Hex.起始包_地址, new byte[] { 0x82, 0x57, 0x2D, 0x98, 0x09, 0xF6, 0x00, 0x00 }, 包尺寸, mClass_Hex.包个数);
                     }
                     else
                     {
-                        发送连接包(mClass_Hex.起始包_地址, null, (ushort)包尺寸, mClass_Hex.包个数);
+                        发送连接包(mClass_Hex.起始包_地址, null, 包尺寸, mClass_Hex.包个数);
                     }
 
                     break;

@@ -221,7 +221,7 @@ namespace TalleLia
             Global.mClass_设备树.清除所有设备();
             // Clears the tree and sends a read of register 240 with a length of 10 to address 0/0.
             // The replies are added by 数据处理.
-            Class_IX报文 mClass_IX报文 = Class_IX485协议.读命令(new Class_设备((byte)0, (byte)0), 240, 10);
+            Class_IX报文 mClass_IX报文 = Class_IX485协议.读命令(new Class_设备(0, 0), 240, 10);
             this.发送报文到串口(mClass_IX报文);
         }
         private void 保存监视数据_Click(object sender, RoutedEventArgs e)
@@ -464,8 +464,7 @@ namespace TalleLia
         {
             TextBox mTextBox_地址 = (TextBox)sender;
             Byte mByte = Class_常用.得到_Byte(mTextBox_地址.Text);
-            string mstr地址 = Class_常用.得到_十六进制字符串(mByte);
-            mTextBox_地址.Text = mstr地址;
+            mTextBox_地址.Text = Class_常用.得到_十六进制字符串(mByte);
             if (mTextBox_地址.Name.Equals("TextBox组地址"))
             {
                 Global.mClass_当前设备.地址H = mByte;

@@ -325,7 +325,7 @@ namespace GlobalDebug
             }
             set
             {
-                this.K = value.Equals("") ? (uint)0 : uint.Parse(value);
+                this.K = value.Equals("") ? 0 : uint.Parse(value);
             }
         }
         public string strD
@@ -336,7 +336,7 @@ namespace GlobalDebug
             }
             set
             {
-                this.D = value.Equals("") ? (uint)0 : uint.Parse(value);
+                this.D = value.Equals("") ? 0 : uint.Parse(value);
             }
         }
         public string strL
@@ -347,7 +347,7 @@ namespace GlobalDebug
             }
             set
             {
-                this.L = value.Equals("") ? (uint)0 : uint.Parse(value);
+                this.L = value.Equals("") ? 0 : uint.Parse(value);
             }
         }
         public string str上行程
@@ -614,7 +614,7 @@ namespace GlobalDebug
             bs[5] = (byte)(D);
             bs[6] = (byte)(L >> 8);
             bs[7] = (byte)(L);
-            Class_IX485协议.写数据(mClass_设备, (byte)48, bs, "写入KDL");
+            Class_IX485协议.写数据(mClass_设备, 48, bs, "写入KDL");
         }
         public void 修正行程_上(double v, Class_设备 mClass_设备, List<Class_IX报文> mClass_列表)
         {

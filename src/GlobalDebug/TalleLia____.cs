@@ -195,7 +195,7 @@ namespace GlobalDebug
         {
             // The frame goes to device 0x0000, channel 0, and writes 2 bytes at register 0x00. The
             // new address is sent low byte first.
-            byte[] mda = { 0X00, 0X02, (byte)Addr_L, Addr_H };
+            byte[] mda = { 0X00, 0X02, Addr_L, Addr_H };
 
             Class_IX报文 mClass_报文 = new Class_IX报文(0X00, 0X00, 命令_写, mda);
             mClass_报文.str描述 = "写地址:" + Class_常用.得到_十六进制字符串(new byte[] { Addr_H, Addr_L });
