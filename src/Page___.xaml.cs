@@ -981,7 +981,7 @@ namespace TalleLia
             }
         }
         //遥控添删码
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Button_遥控添删码_Click(object sender, RoutedEventArgs e)
         {
             Class_IX报文 报文 = new Class_IX报文(Global.mClass_当前设备.地址H, Global.mClass_当前设备.地址L, 0x00, 0x0c, new byte[] { 0x20 });
             报文.str描述 = "遥控添删码";

@@ -28,9 +28,9 @@ namespace TalleLia
         #region 拖动变量
         double old_Y = 0.0;
         bool drag = false;              //拖动标志
-        private XmlElement uieve;
-        private XmlNode x1;
-        DragEventArgs e1;
+        private XmlElement 拖动节点;
+        private XmlNode 目标节点;
+        DragEventArgs 拖放参数;
         TreeViewItem 当前TreeViewItem = null;
         #endregion
         public Window_Free()
@@ -64,38 +64,38 @@ namespace TalleLia
         {
             timer.IsEnabled = false;
             int c = -1;
-            if (x1.Attributes.GetNamedItem("Type").Value.Equals("Group"))//设备拖动到组上
+            if (目标节点.Attributes.GetNamedItem("Type").Value.Equals("Group"))//设备拖动到组上
             {
                 // Count on the old group is its child count minus the node being moved out. When
                 // that reaches 0, the now empty group is removed from the tree.
-                c = uieve.ParentNode.ChildNodes.Count - 1;
-                uieve.ParentNode.Attributes.GetNamedItem("Count").Value = c.ToString();
-                if (c == 0) uieve.ParentNode.ParentNode.RemoveChild(uieve.ParentNode);
+                c = 拖动节点.ParentNode.ChildNodes.Count - 1;
+                拖动节点.ParentNode.Attributes.GetNamedItem("Count").Value = c.ToString();
+                if (c == 0) 拖动节点.ParentNode.ParentNode.RemoveChild(拖动节点.ParentNode);
 
-                x1.AppendChild(uieve);
-                x1.Attributes.GetNamedItem("IsExpanded").Value = "True";
-                Global.mClass_设备树.更新设备数(x1);
-                Global.mClass_当前设备 = Class_设备节点.得到设备(uieve);
+                目标节点.AppendChild(拖动节点);
+                目标节点.Attributes.GetNamedItem("IsExpanded").Value = "True";
+                Global.mClass_设备树.更新设备数(目标节点);
+                Global.mClass_当前设备 = Class_设备节点.得到设备(拖动节点);
             }
-            else if (x1.Attributes.GetNamedItem("Type").Value.Equals("Module"))//设备拖动到子节点
+            else if (目标节点.Attributes.GetNamedItem("Type").Value.Equals("Module"))//设备拖动到子节点
             {
                 // A drop onto a device in the same group is already handled in the Drop handler,
                 // so only moves between groups are done here.
-                if (x1.ParentNode.Attributes.GetNamedItem("ID").Value != uieve.ParentNode.Attributes.GetNamedItem("ID").Value)
+                if (目标节点.ParentNode.Attributes.GetNamedItem("ID").Value != 拖动节点.ParentNode.Attributes.GetNamedItem("ID").Value)
                 {
-                    c = uieve.ParentNode.ChildNodes.Count - 1;
-                    uieve.ParentNode.Attributes.GetNamedItem("Count").Value = c.ToString();
-                    if (c == 0) uieve.ParentNode.ParentNode.RemoveChild(uieve.ParentNode);
+                    c = 拖动节点.ParentNode.ChildNodes.Count - 1;
+                    拖动节点.ParentNode.Attributes.GetNamedItem("Count").Value = c.ToString();
+                    if (c == 0) 拖动节点.ParentNode.ParentNode.RemoveChild(拖动节点.ParentNode);
 
-                    x1.ParentNode.InsertAfter(uieve, x1);
-                    x1.ParentNode.Attributes.GetNamedItem("IsExpanded").Value = "True";
-                    Global.mClass_设备树.更新设备数(x1.ParentNode);
-                    Global.mClass_当前设备 = Class_设备节点.得到设备(uieve);
+                    目标节点.ParentNode.InsertAfter(拖动节点, 目标节点);
+                    目标节点.ParentNode.Attributes.GetNamedItem("IsExpanded").Value = "True";
+                    Global.mClass_设备树.更新设备数(目标节点.ParentNode);
+                    Global.mClass_当前设备 = Class_设备节点.得到设备(拖动节点);
                 }
 
             }
-            // e1 is the event args saved by the Drop handler.
-            e1.Effects = DragDropEffects.Move;
+            // 拖放参数 is the event args saved by the Drop handler.
+            拖放参数.Effects = DragDropEffects.Move;
         }
         #region 串口报文处理
         #region 接收处理
@@ -271,8 +271,8 @@ namespace TalleLia
 
                 // The measured travel values are filled in only when the three Hall counts are not
                 // all the same.
-                bool bol_霍尔数 = Global.mClass_当前设备.str上行程霍尔数.Equals(Global.mClass_当前设备.str中行程霍尔数) && Global.mClass_当前设备.str上行程霍尔数.Equals(Global.mClass_当前设备.str下行程霍尔数) && Global.mClass_当前设备.str中行程霍尔数.Equals(Global.mClass_当前设备.str下行程霍尔数);
-                if (!bol_霍尔数)
+                bool 霍尔数全相同 = Global.mClass_当前设备.str上行程霍尔数.Equals(Global.mClass_当前设备.str中行程霍尔数) && Global.mClass_当前设备.str上行程霍尔数.Equals(Global.mClass_当前设备.str下行程霍尔数) && Global.mClass_当前设备.str中行程霍尔数.Equals(Global.mClass_当前设备.str下行程霍尔数);
+                if (!霍尔数全相同)
                 {
                     if (Global.mClass_当前设备.str上行程 != "0.001")
                     {
@@ -642,30 +642,30 @@ namespace TalleLia
             {
                 e.Effects = DragDropEffects.None;
 
-                uieve = (XmlElement)e.Data.GetData("XmlNode");
+                拖动节点 = (XmlElement)e.Data.GetData("XmlNode");
                 Point p = e.GetPosition(TreeView_模块树);
                 var r = VisualTreeHelper.HitTest(TreeView_模块树, p);
                 var item = Class_常用.FindVisualParent<TreeViewItem>(r.VisualHit);
-                x1 = (XmlNode)item.Header;
+                目标节点 = (XmlNode)item.Header;
                 // Only device nodes can be dragged. Dropping a group shows an error.
-                if (uieve.Attributes.GetNamedItem("Type").Value.Equals("Group"))
+                if (拖动节点.Attributes.GetNamedItem("Type").Value.Equals("Group"))
                 {
                     MessageBox.Show(Application.Current.FindResource("拖动设备").ToString(), Application.Current.FindResource("错误").ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
                 if (e.Data.GetDataPresent(DataFormats.StringFormat))//在节点间拖动的时候
                 {
-                    if (x1.Attributes.GetNamedItem("Type").Value.Equals("Group"))//拖动到组节点上面
+                    if (目标节点.Attributes.GetNamedItem("Type").Value.Equals("Group"))//拖动到组节点上面
                     {
 
-                        if (!Global.mClass_设备树.搜索组节点下子节点是否存在(x1, uieve))
+                        if (!Global.mClass_设备树.搜索组节点下子节点是否存在(目标节点, 拖动节点))
                         {
-                            string strID = ((XmlElement)x1).Attributes.GetNamedItem("ID").Value;
+                            string strID = ((XmlElement)目标节点).Attributes.GetNamedItem("ID").Value;
                             // The new group address comes from the target group's ID, parsed as a
                             // byte. The sub address stays the same.
                             Class_IX报文 mClass_IX报文 = Class_IX485协议.写地址(Global.mClass_当前设备, Class_常用.得到_Byte(strID), Global.mClass_当前设备.地址L);
                             this.发送报文到串口(mClass_IX报文);
-                            e1 = e;
+                            拖放参数 = e;
                             timer.Start();
                         }
                         else
@@ -673,21 +673,21 @@ namespace TalleLia
                             MessageBox.Show(Application.Current.FindResource("子设备已存在").ToString(), Application.Current.FindResource("注意").ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
                         }
                     }
-                    else if (x1.Attributes.GetNamedItem("Type").Value.Equals("Module"))//拖动到节点上面
+                    else if (目标节点.Attributes.GetNamedItem("Type").Value.Equals("Module"))//拖动到节点上面
                     {
-                        if (x1.ParentNode.Attributes.GetNamedItem("ID").Value == uieve.ParentNode.Attributes.GetNamedItem("ID").Value)
+                        if (目标节点.ParentNode.Attributes.GetNamedItem("ID").Value == 拖动节点.ParentNode.Attributes.GetNamedItem("ID").Value)
                         {
-                            ((XmlElement)uieve.ParentNode).Attributes.GetNamedItem("Count").Value = (uieve.ParentNode.ChildNodes.Count - 1).ToString();
-                            x1.ParentNode.InsertAfter(uieve, x1);
-                            Global.mClass_设备树.更新设备数(x1.ParentNode);
+                            ((XmlElement)拖动节点.ParentNode).Attributes.GetNamedItem("Count").Value = (拖动节点.ParentNode.ChildNodes.Count - 1).ToString();
+                            目标节点.ParentNode.InsertAfter(拖动节点, 目标节点);
+                            Global.mClass_设备树.更新设备数(目标节点.ParentNode);
                             e.Effects = DragDropEffects.Move;
                         }
-                        else if ((!Global.mClass_设备树.搜索组节点下子节点是否存在(x1.ParentNode, uieve)) && (x1.ParentNode.Attributes.GetNamedItem("ID").Value != uieve.ParentNode.Attributes.GetNamedItem("ID").Value))
+                        else if ((!Global.mClass_设备树.搜索组节点下子节点是否存在(目标节点.ParentNode, 拖动节点)) && (目标节点.ParentNode.Attributes.GetNamedItem("ID").Value != 拖动节点.ParentNode.Attributes.GetNamedItem("ID").Value))
                         {
-                            string strID = ((XmlElement)x1.ParentNode).Attributes.GetNamedItem("ID").Value;
+                            string strID = ((XmlElement)目标节点.ParentNode).Attributes.GetNamedItem("ID").Value;
                             Class_IX报文 mClass_IX报文 = Class_IX485协议.写地址(Global.mClass_当前设备, Class_常用.得到_Byte(strID), Global.mClass_当前设备.地址L);
                             this.发送报文到串口(mClass_IX报文);
-                            e1 = e;
+                            拖放参数 = e;
                             timer.Start();
                         }
                         else
