@@ -75,10 +75,10 @@ namespace TalleLia
 
             for (int i = 0; i < cnt行字节数; i++)
             {
-                int 偶地址 = 行的起始地址+i;
-                缓存[偶地址] = Class_常用.得到_Byte(Hex文件单行文本.Substring(9 + 2 * i, 2));
-                if (偶地址 < 缓存_起始地址) 缓存_起始地址 = (ushort)偶地址;
-                if (偶地址 >= 缓存_结束地址) 缓存_结束地址 = (uint)偶地址 + 1;
+                int 字节地址 = 行的起始地址+i;
+                缓存[字节地址] = Class_常用.得到_Byte(Hex文件单行文本.Substring(9 + 2 * i, 2));
+                if (字节地址 < 缓存_起始地址) 缓存_起始地址 = (ushort)字节地址;
+                if (字节地址 >= 缓存_结束地址) 缓存_结束地址 = (uint)字节地址 + 1;
             }
 
             return true;

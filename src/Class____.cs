@@ -114,12 +114,12 @@ namespace TalleLia
 
         public XmlNode 搜索设备(String strMac)
         {
-            XmlNodeList _node_Group_List = mXmlDocument.GetElementsByTagName("Module");
-            for (int i = 0; i < _node_Group_List.Count; i++)
+            XmlNodeList _node_Module_List = mXmlDocument.GetElementsByTagName("Module");
+            for (int i = 0; i < _node_Module_List.Count; i++)
             {
-                if (_node_Group_List[i].Attributes.GetNamedItem("Mac").Value.Equals(strMac))
+                if (_node_Module_List[i].Attributes.GetNamedItem("Mac").Value.Equals(strMac))
                 {
-                    return _node_Group_List[i];
+                    return _node_Module_List[i];
                 }
 
             }
@@ -204,10 +204,10 @@ namespace TalleLia
         /// <returns></returns>
         public bool 搜索组节点下子节点是否存在(XmlNode mXmlNodeGroup, XmlNode mXmlNode)
         {
-            XmlNodeList _node_Group_List = mXmlNodeGroup.ChildNodes;
-            for (int i = 0; i < _node_Group_List.Count; i++)
+            XmlNodeList _node_Module_List = mXmlNodeGroup.ChildNodes;
+            for (int i = 0; i < _node_Module_List.Count; i++)
             {
-                if (_node_Group_List[i].Attributes.GetNamedItem("ID").Value.Equals(mXmlNode.Attributes.GetNamedItem("ID").Value))
+                if (_node_Module_List[i].Attributes.GetNamedItem("ID").Value.Equals(mXmlNode.Attributes.GetNamedItem("ID").Value))
                 {
                     return true;
                 }
@@ -223,8 +223,8 @@ namespace TalleLia
         /// <returns></returns>
         public bool 搜索组节点下子节点是否存在(XmlNode mXmlNodeGroup, String strid)
         {
-            XmlNodeList _node_Group_List = mXmlNodeGroup.ChildNodes;
-            foreach (var item in _node_Group_List)
+            XmlNodeList _node_Module_List = mXmlNodeGroup.ChildNodes;
+            foreach (var item in _node_Module_List)
             {
                 XmlElement mXmlElement = (XmlElement)item;
                 if (strid.ToUpper().Equals(mXmlElement.Attributes.GetNamedItem("ID").Value.ToUpper()))
@@ -248,12 +248,12 @@ namespace TalleLia
             }
             else
             {
-                List<XmlNode> _lsit_XmlNode = new List<XmlNode>();
+                List<XmlNode> _list_XmlNode = new List<XmlNode>();
                 foreach (var item in _Node_Module_List)
                 {
-                    _lsit_XmlNode.Add((XmlNode)item);
+                    _list_XmlNode.Add((XmlNode)item);
                 }
-                return _lsit_XmlNode;
+                return _list_XmlNode;
             }
         }
         /// <summary>
@@ -264,8 +264,8 @@ namespace TalleLia
         public XmlNode 搜索设备(UInt16 地址)
         {
 
-            String _str变量 = Class_常用.得到_十六进制字符串(地址);
-            return 搜索设备(_str变量.Substring(2).Trim(), _str变量.Substring(0, 2));
+            String _str地址 = Class_常用.得到_十六进制字符串(地址);
+            return 搜索设备(_str地址.Substring(2).Trim(), _str地址.Substring(0, 2));
            
 
         }

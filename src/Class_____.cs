@@ -62,19 +62,19 @@ namespace TalleLia
 
              // Calibration attributes are taken from a freshly built device, so a new node always
              // starts with default calibration values, not those of the device passed in.
-             GlobalDebug.Class_设备 Class_设备 =  new GlobalDebug.Class_设备();
-            ModuleElement.SetAttribute("K", Class_设备.strK);
-            ModuleElement.SetAttribute("D",Class_设备. strD);
-            ModuleElement.SetAttribute("L", Class_设备.strL);
-            ModuleElement.SetAttribute(Class_常用.上行程, Class_设备.str上行程);
-            ModuleElement.SetAttribute(Class_常用.中行程, Class_设备.str中行程);
-            ModuleElement.SetAttribute(Class_常用.下行程, Class_设备.str下行程);
-            ModuleElement.SetAttribute(Class_常用.上行程霍尔数, Class_设备.str上行程霍尔数);
-            ModuleElement.SetAttribute(Class_常用.中行程霍尔数, Class_设备.str中行程霍尔数);
-            ModuleElement.SetAttribute(Class_常用.下行程霍尔数, Class_设备.str下行程霍尔数);
-            ModuleElement.SetAttribute(Class_常用.修正上行程, Class_设备.str修正上行程);
-            ModuleElement.SetAttribute(Class_常用.修正中行程, Class_设备.str修正中行程);
-            ModuleElement.SetAttribute(Class_常用.修正下行程, Class_设备.str修正下行程);
+             GlobalDebug.Class_设备 默认设备 = new GlobalDebug.Class_设备();
+            ModuleElement.SetAttribute("K", 默认设备.strK);
+            ModuleElement.SetAttribute("D", 默认设备.strD);
+            ModuleElement.SetAttribute("L", 默认设备.strL);
+            ModuleElement.SetAttribute(Class_常用.上行程, 默认设备.str上行程);
+            ModuleElement.SetAttribute(Class_常用.中行程, 默认设备.str中行程);
+            ModuleElement.SetAttribute(Class_常用.下行程, 默认设备.str下行程);
+            ModuleElement.SetAttribute(Class_常用.上行程霍尔数, 默认设备.str上行程霍尔数);
+            ModuleElement.SetAttribute(Class_常用.中行程霍尔数, 默认设备.str中行程霍尔数);
+            ModuleElement.SetAttribute(Class_常用.下行程霍尔数, 默认设备.str下行程霍尔数);
+            ModuleElement.SetAttribute(Class_常用.修正上行程, 默认设备.str修正上行程);
+            ModuleElement.SetAttribute(Class_常用.修正中行程, 默认设备.str修正中行程);
+            ModuleElement.SetAttribute(Class_常用.修正下行程, 默认设备.str修正下行程);
             return ModuleElement;
         }
         /// <summary>

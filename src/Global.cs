@@ -42,7 +42,7 @@ namespace TalleLia
 
         
         public static Class_串口 mClass_串口 = new Class_串口();
-        public static Class_IX485协议  mClass_IT485协议 = new Class_IX485协议();
+        public static Class_IX485协议  mClass_IX485协议 = new Class_IX485协议();
 
         public static string 输出模式;
         public static string 脉冲时间;

@@ -87,13 +87,13 @@ namespace TalleLia
                     {
                         if (mClass_报文.数据[0] == 0xD0)
                         {
-                            byte[] str = new byte[mClass_报文.数据.Length - 2];
+                            byte[] 版本数据 = new byte[mClass_报文.数据.Length - 2];
                             for (int i = 2; i < mClass_报文.数据.Length; i++)
                             {
-                                str[i - 2] = mClass_报文.数据[i];
+                                版本数据[i - 2] = mClass_报文.数据[i];
                             }
 
-                            Label_底板版本号.Content = Encoding.ASCII.GetString(str);
+                            Label_底板版本号.Content = Encoding.ASCII.GetString(版本数据);
                         }
                     }
 
@@ -101,13 +101,13 @@ namespace TalleLia
                     {
                         if (mClass_报文.数据[0] == 0xD0)
                         {
-                            byte[] str = new byte[mClass_报文.数据.Length - 2];
+                            byte[] 版本数据 = new byte[mClass_报文.数据.Length - 2];
                             for (int i = 2; i < mClass_报文.数据.Length; i++)
                             {
-                                str[i - 2] = mClass_报文.数据[i];
+                                版本数据[i - 2] = mClass_报文.数据[i];
                             }
 
-                            Label_模块版本号.Content = Encoding.ASCII.GetString(str);
+                            Label_模块版本号.Content = Encoding.ASCII.GetString(版本数据);
                         }
                     }
                 }
@@ -422,9 +422,9 @@ namespace TalleLia
                         if (bs[0 + offset] == FCODE_OK)
                         {
                             //FCODE_OK+ 包起始地址 + 下一个包
-                            uint 包索引ip = mClass_Hex.得到_包地址(已发包索引);
-                            if ((bs[3 + offset] == ((包索引ip / 0x100) & 0xff)
-                              && bs[4 + offset] == ((包索引ip / 0x1) & 0xff)))
+                            uint 已发包地址 = mClass_Hex.得到_包地址(已发包索引);
+                            if ((bs[3 + offset] == ((已发包地址 / 0x100) & 0xff)
+                              && bs[4 + offset] == ((已发包地址 / 0x1) & 0xff)))
                             {
                                 包索引++;
                                 if (包索引 >= mClass_Hex.包个数)
