@@ -308,7 +308,7 @@ namespace TalleLia
                     CheckBox组控.IsChecked = mClass.地址L == 0;
                     // A sub address of 0 selects the group control page. The group control
                     // selection is cleared when the group address changes between selections.
-                    if ((mClass.地址L == 0) ||( mClass.地址L == 0))//群控
+                    if (mClass.地址L == 0)//群控
                     {
                         Frame_属性.Content = null;
                         Global.mPage_当前页 = Global.mPage_群控;
