@@ -96,7 +96,6 @@ namespace TalleLia
                     {
                         string str = null;
                         while ((str = streamReader.ReadLine()) != null) this.解析HEX文件单行文本(str);
-                        streamReader.Close();
                         return true;
                     }
                 }
@@ -131,7 +130,6 @@ namespace TalleLia
                         // The end address is the start plus the number of bytes actually read.
                         缓存_结束地址 = (ushort)(缓存_起始地址 + cnt);
 
-                        binaryReader.Close();
                         return true;
                     }
                 }
